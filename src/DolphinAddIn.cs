@@ -190,6 +190,11 @@ namespace Imaging.Correspondence {
         /// panel and its button are switched off.
         /// </summary>
         int _openDocCount;
+        /// <summary>
+        /// Set while the save handler's own SaveAs runs, so the save event that SaveAs raises is
+        /// left to Word instead of asking for a name again.
+        /// </summary>
+        bool _savingTemplate;
 
         private void ThisAddIn_Startup(object sender, System.EventArgs e) {
             _app = (ApplicationClass)this.Application;
@@ -225,6 +230,7 @@ namespace Imaging.Correspondence {
         }
 
         private void Application_DocumentBeforeSave(Microsoft.Office.Interop.Word.Document Doc, ref bool SaveAsUI, ref bool Cancel) {
+            if (_savingTemplate) return;
             // Only unsaved documents are handled here. A document with no marker is saved by Word
             // as usual.
             if (!Doc.Saved) {
@@ -243,9 +249,14 @@ namespace Imaging.Correspondence {
                         object undefined = System.Reflection.Missing.Value;
                         object doNotSaveChanges = false;
                         object format = Word.WdSaveFormat.wdFormatDocument97;
-                        Doc.SaveAs(ref filename, ref format, ref undefined, ref undefined, ref doNotSaveChanges,
-                                   ref undefined, ref undefined, ref undefined, ref undefined, ref undefined, ref undefined,
-                                   ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
+                        _savingTemplate = true;
+                        try {
+                            Doc.SaveAs(ref filename, ref format, ref undefined, ref undefined, ref doNotSaveChanges,
+                                       ref undefined, ref undefined, ref undefined, ref undefined, ref undefined, ref undefined,
+                                       ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
+                        } finally {
+                            _savingTemplate = false;
+                        }
                     }
                     // Word's own save is cancelled in both cases: either SaveAs above has already
                     // written the file, or the user backed out. The marker stays, so later saves
@@ -261,9 +272,14 @@ namespace Imaging.Correspondence {
                         object undefined = System.Reflection.Missing.Value;
                         object doNotSaveChanges = false;
                         object format = Word.WdSaveFormat.wdFormatDocument97;
-                        Doc.SaveAs(ref filename, ref format, ref undefined, ref undefined, ref doNotSaveChanges,
-                                   ref undefined, ref undefined, ref undefined, ref undefined, ref undefined, ref undefined,
-                                   ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
+                        _savingTemplate = true;
+                        try {
+                            Doc.SaveAs(ref filename, ref format, ref undefined, ref undefined, ref doNotSaveChanges,
+                                       ref undefined, ref undefined, ref undefined, ref undefined, ref undefined, ref undefined,
+                                       ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
+                        } finally {
+                            _savingTemplate = false;
+                        }
                     }
                     Cancel = true;
                 } else if (DocVarExists(Doc, _mergedLetterDocVar)) {
@@ -302,9 +318,11 @@ namespace Imaging.Correspondence {
                                        ref undefined, ref undefined, ref undefined, ref undefined, ref undefined, ref undefined,
                                        ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
                             // The add-in closes the document itself, so the close Word was about
-                            // to do is cancelled.
+                            // to do is cancelled. The close event that Doc.Close raises has already
+                            // lowered the open count, so it is not lowered again here.
                             Doc.Close(ref doNotSaveChanges, ref undefined, ref undefined);
                             Cancel = true;
+                            return;
                         } else {
                             // Leaving the save dialog without OK keeps the document open, the same
                             // as Cancel.
@@ -338,6 +356,7 @@ namespace Imaging.Correspondence {
                                        ref undefined, ref undefined, ref undefined, ref undefined, ref undefined);
                             Doc.Close(ref doNotSaveChanges, ref undefined, ref undefined);
                             Cancel = true;
+                            return;
                         } else {
                             Cancel = true;
                             return;
@@ -405,8 +424,9 @@ namespace Imaging.Correspondence {
             IDolFindDialog dataLookup = (IDolFindDialog)COMWrapper.CreateInstance(typeof(IDolFindDialog));
             int patcount = dataLookup.DoPatientLookup("");
             if (patcount > 0) {
-                // An empty string comes back if the user cancels. It is passed on as is.
+                // An empty string comes back if the user cancels, and then no letter is opened.
                 string letterTemplate = SelectTemplate();
+                if (letterTemplate == "") return;
                 string patguid = null, patfirst = null, patmiddle = null, patlast = null;
                 // A nonzero return is taken as a patient found.
                 if (dataLookup.GetFoundPatient(0, ref patguid, ref patfirst, ref patmiddle, ref patlast) != 0) {
@@ -505,6 +525,7 @@ namespace Imaging.Correspondence {
         /// </summary>
         public void NewLetter(string patGUID, int timepoint) {
             object filename = (object)(SelectTemplate());
+            if ((string)filename == "") return;
             object openVisible = true;
             object undefined = System.Reflection.Missing.Value;
             Word.Document Doc = _app.Documents.Add(ref filename, ref openVisible, ref undefined, ref undefined);

@@ -138,12 +138,17 @@ namespace Imaging.Correspondence {
 
         private void LoadFiles() {
             // A missing folder leaves the list empty, and OK stays disabled.
+            listBoxFiles.Items.Clear();
             if (System.IO.Directory.Exists(_directory)) {
                 string[] files = System.IO.Directory.GetFiles(_directory, _filter, SearchOption.TopDirectoryOnly);
+                // On Windows a three-letter extension in the filter also matches longer ones, so
+                // "*.doc" finds "Referral.docx" too. Only extensions as long as the filter's are kept.
+                string filterExt = Path.GetExtension(_filter);
                 for (int i = 0; i < files.Length; i++) {
                     // Hidden files are skipped. "Referral.doc" is listed as "Referral", which is
                     // why callers append the extension themselves.
-                    if ((File.GetAttributes(files[i]) & FileAttributes.Hidden) != FileAttributes.Hidden) {
+                    if ((File.GetAttributes(files[i]) & FileAttributes.Hidden) != FileAttributes.Hidden
+                        && (filterExt.Length != 4 || Path.GetExtension(files[i]).Length == 4)) {
                         listBoxFiles.Items.Add(Path.GetFileNameWithoutExtension(files[i]));
                     }
                 }
@@ -162,6 +167,8 @@ namespace Imaging.Correspondence {
         }
 
         private void listBoxFiles_DoubleClick(object sender, EventArgs e) {
+            // Like OK, a double-click needs a selected item.
+            if (listBoxFiles.SelectedIndex < 0) return;
             Selected = listBoxFiles.Text;
             DialogResult = DialogResult.OK;
         }

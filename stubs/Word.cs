@@ -19,7 +19,7 @@ namespace Microsoft.Office.Interop.Word {
         public event ApplicationEvents4_DocumentBeforeCloseEventHandler DocumentBeforeClose;
 
         public Application() {
-            Documents = new Documents();
+            Documents = new Documents(this);
             CommandBars = new CommandBars();
         }
 
@@ -42,9 +42,7 @@ namespace Microsoft.Office.Interop.Word {
         /// text is written to the document's file.
         /// </summary>
         public void UserSave(Document doc) {
-            bool saveAsUI = false, cancel = false;
-            if (DocumentBeforeSave != null) DocumentBeforeSave(doc, ref saveAsUI, ref cancel);
-            if (!cancel) doc.Write(doc.FullName);
+            if (BeforeSave(doc)) doc.Write(doc.FullName);
         }
 
         /// <summary>
@@ -52,9 +50,27 @@ namespace Microsoft.Office.Interop.Word {
         /// closes.
         /// </summary>
         public void UserClose(Document doc) {
+            if (BeforeClose(doc)) Documents.Remove(doc);
+        }
+
+        /// <summary>
+        /// Raises DocumentBeforeSave, as Word does for the user's saves and for SaveAs alike; false
+        /// when a handler cancels.
+        /// </summary>
+        internal bool BeforeSave(Document doc) {
+            bool saveAsUI = false, cancel = false;
+            if (DocumentBeforeSave != null) DocumentBeforeSave(doc, ref saveAsUI, ref cancel);
+            return !cancel;
+        }
+
+        /// <summary>
+        /// Raises DocumentBeforeClose, as Word does for the user's closes and for Close alike; false
+        /// when a handler cancels.
+        /// </summary>
+        internal bool BeforeClose(Document doc) {
             bool cancel = false;
             if (DocumentBeforeClose != null) DocumentBeforeClose(doc, ref cancel);
-            if (!cancel) Documents.Remove(doc);
+            return !cancel;
         }
     }
 
@@ -67,6 +83,12 @@ namespace Microsoft.Office.Interop.Word {
     public class Documents : IEnumerable {
         readonly List<Document> documents = new List<Document>();
         int added;
+
+        internal Documents(Application application) {
+            Application = application;
+        }
+
+        internal Application Application { get; private set; }
 
         public int Count {
             get { return documents.Count; }
@@ -123,13 +145,14 @@ namespace Microsoft.Office.Interop.Word {
                            ref object EmbedTrueTypeFonts, ref object SaveNativePictureFormat, ref object SaveFormsData,
                            ref object SaveAsAOCELetter, ref object Encoding, ref object InsertLineBreaks,
                            ref object AllowSubstitutions, ref object LineEnding, ref object AddBiDiMarks) {
+            if (!owner.Application.BeforeSave(this)) return;
             FullName = (string)FileName;
             Name = Path.GetFileName(FullName);
             Write(FullName);
         }
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) {
-            owner.Remove(this);
+            if (owner.Application.BeforeClose(this)) owner.Remove(this);
         }
 
         internal void Write(string fileName) {

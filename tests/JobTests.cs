@@ -80,20 +80,27 @@ public class JobTests : AddInTest {
         Assert.Equal("[LastName]Referral for [LastName]", doc.Text);
     }
 
-    [Fact]
-    public void SavingANewTemplateWritesItToLetterDirInsteadOfWordsSave() {
-        Document doc = OpenTemplate("New Template", "Referral");
-        Assert.True(SaveIsCancelled(doc, AddInHost.Type("Saved Referral")));
-        Assert.Equal("Referral for [LastName]", File.ReadAllText(Path.Combine(Host.LetterDir, "Saved Referral.doc")));
+    [Theory]
+    [InlineData("New Template", "Referral", "Referral for [LastName]")]
+    [InlineData("Modify Template", "Thanks", "Thank you, [FirstName]")]
+    public void SavingATemplateWritesItToLetterDirInsteadOfWordsSave(string caption, string name, string text) {
+        // The save event that SaveAs raises must not ask for a name again.
+        Document doc = OpenTemplate(caption, name);
+        Assert.True(SaveIsCancelled(doc, AddInHost.Type("Saved " + name)));
+        Assert.Equal(text, File.ReadAllText(Path.Combine(Host.LetterDir, "Saved " + name + ".doc")));
     }
 
     [Fact]
-    public void ClosingANewTemplateWithYesSavesItAndSwitchesTheTokensOff() {
+    public void ClosingANewTemplateWithYesSavesItAndSwitchesTheTokensOffAfterTheLastOne() {
+        Document other = OpenTemplate("Modify Template", "Thanks");
         Document doc = OpenTemplate("New Template", "Referral");
         Host.Run(() => Host.Word.ActiveWindow.Selection.TypeText("Closed "));
         Host.Do(() => Host.Word.UserClose(doc), AddInHost.Press("Yes"), AddInHost.Type("Closed Referral"));
         Assert.Equal("Closed Referral for [LastName]", File.ReadAllText(Path.Combine(Host.LetterDir, "Closed Referral.doc")));
-        Assert.Empty(Docs);
+        Assert.Equal(new[] { other }, Docs);
+        Assert.True(Host.Run(() => Host.Tokens.Visible));
+        Assert.True(Host.Button("Show Tokens").Enabled);
+        Host.Run(() => { other.Saved = true; Host.Word.UserClose(other); });
         Assert.False(Host.Run(() => Host.Tokens.Visible));
         Assert.False(Host.Button("Show Tokens").Enabled);
     }

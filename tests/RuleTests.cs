@@ -3,6 +3,7 @@ using Imaging.Utility;
 using Microsoft.Office.Interop.Word;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -45,9 +46,9 @@ public class RuleTests : AddInTest {
     }
 
     [Fact]
-    public void NewLetterWithTheTemplateChoiceCancelledOpensABlankLetter() {
+    public void NewLetterWithTheTemplateChoiceCancelledOpensNoLetter() {
         Host.Do(() => Host.Click("New Letter"), AddInHost.Pick(null, "Cancel"));
-        Assert.Equal("", Assert.Single(Docs).Text);
+        Assert.Empty(Docs);
     }
 
     [Fact]
@@ -58,17 +59,23 @@ public class RuleTests : AddInTest {
         File.SetAttributes(Path.Combine(dir, ".Hidden.doc"), FileAttributes.Hidden);
         object[] items = null;
         bool okEnabled = true;
+        DialogResult afterDoubleClick = DialogResult.OK;
         Host.Do(() => {
             frmFileDialog dialog = new frmFileDialog();
             dialog.Directory = dir;
             dialog.Display();
         }, dialog => {
-            items = ((ListBox)dialog.Controls["listBoxFiles"]).Items.Cast<object>().ToArray();
+            ListBox list = (ListBox)dialog.Controls["listBoxFiles"];
+            items = list.Items.Cast<object>().ToArray();
             okEnabled = dialog.Controls["buttonOK"].Enabled;
+            // A double-click on the list's blank space, with nothing selected.
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty });
+            afterDoubleClick = dialog.DialogResult;
             AddInHost.Press("Cancel")(dialog);
         });
         Assert.Equal(new object[] { "Shown" }, items);
         Assert.False(okEnabled);
+        Assert.Equal(DialogResult.None, afterDoubleClick);
     }
 
     [Theory]
