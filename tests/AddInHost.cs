@@ -5,6 +5,7 @@ using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -101,6 +102,13 @@ public sealed class AddInHost {
             if (name != null) ((ListBox)dialog.Controls["listBoxFiles"]).SelectedItem = name;
             Press(button)(dialog);
         };
+    }
+
+    /// <summary>
+    /// What a double-click on control raises, wherever the pointer is.
+    /// </summary>
+    public static void DoubleClick(Control control) {
+        typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
     }
 
     public static Action<Form> Press(string button) {

@@ -74,7 +74,7 @@ public class JobTests : AddInTest {
             Host.Click("Show Tokens");
             ListBox list = (ListBox)Host.Tokens.Controls["listBoxTokens"];
             list.SelectedItem = "[LastName]";
-            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty });
+            AddInHost.DoubleClick(list);
         });
         Assert.True(Host.Run(() => Host.Tokens.Visible));
         Assert.Equal("[LastName]Referral for [LastName]", doc.Text);

@@ -3,7 +3,6 @@ using Imaging.Utility;
 using Microsoft.Office.Interop.Word;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -69,7 +68,7 @@ public class RuleTests : AddInTest {
             items = list.Items.Cast<object>().ToArray();
             okEnabled = dialog.Controls["buttonOK"].Enabled;
             // A double-click on the list's blank space, with nothing selected.
-            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { System.EventArgs.Empty });
+            AddInHost.DoubleClick(list);
             afterDoubleClick = dialog.DialogResult;
             AddInHost.Press("Cancel")(dialog);
         });
