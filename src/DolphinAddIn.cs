@@ -513,7 +513,7 @@ namespace Imaging.Correspondence {
         /// change the open count, so the save and close handlers treat it like any other document.
         /// </summary>
         public Word.Document MergeLetter(string patGUID, int timepoint, string template, bool showWizard) {
-            object filename = (object)template;
+            object filename = template;
             object openVisible = true;
             object undefined = System.Reflection.Missing.Value;
             Word.Document Doc = _app.Documents.Add(ref filename, ref openVisible, ref undefined, ref undefined);
@@ -524,7 +524,7 @@ namespace Imaging.Correspondence {
         /// Unlike MergeLetter, this marks the document as a merged letter and counts it.
         /// </summary>
         public void NewLetter(string patGUID, int timepoint) {
-            object filename = (object)(SelectTemplate());
+            object filename = SelectTemplate();
             if ((string)filename == "") return;
             object openVisible = true;
             object undefined = System.Reflection.Missing.Value;
