@@ -387,9 +387,8 @@ namespace Imaging.Correspondence {
 
         private void editQuestionnairesClick(Office.CommandBarButton Ctrl, ref bool CancelDefault) {
             Cursor.Current = Cursors.WaitCursor;
-            DolDlgs2 dolDlgs = new DolDlgs2();
-            IDolDlgs2 iDolDlgs = (IDolDlgs2)dolDlgs;
-            iDolDlgs.EditDiagnostics();
+            IDolDlgs2 dolDlgs = new DolDlgs2();
+            dolDlgs.EditDiagnostics();
         }
 
         private void newTemplateClick(Office.CommandBarButton Ctrl, ref bool CancelDefault) {
