@@ -444,7 +444,6 @@ namespace Imaging.Correspondence {
             if (frmFile.Display() == DialogResult.OK) {
                 Cursor.Current = Cursors.WaitCursor;
                 object filename = System.IO.Path.Combine(frmFile.Directory, frmFile.Selected + ".doc");
-                object missing = System.Reflection.Missing.Value;
                 object openVisible = true;
                 // This is also Documents.Add, so the template is opened as a new document. The
                 // original file changes only if the user saves over it in the save dialog.
